@@ -40,10 +40,10 @@ namespace RespMatrice
             {
                 StartPosition = FormStartPosition.CenterScreen
             };
-            // ShowDialog blocks until the matrix window closes, and that window exits the
-            // application.
+            // The matrix window exits the application when it closes. Shown modeless: Mono's
+            // modal loop would take the quit message that Application.Exit posts.
             this.Hide();
-            matrice.ShowDialog();
+            matrice.Show();
         }
 
         private void cancelbtn_Click(object sender, EventArgs e)

@@ -211,7 +211,11 @@ namespace RespMatrice
         /// </summary>
         private void Matrice_FormClosing(object sender, FormClosingEventArgs e)
         {
-            Application.Exit();
+            // Application.Exit raises FormClosing again on every open form, this one included.
+            if (e.CloseReason != CloseReason.ApplicationExitCall)
+            {
+                Application.Exit();
+            }
         }
 
         protected override void Dispose(bool disposing)
