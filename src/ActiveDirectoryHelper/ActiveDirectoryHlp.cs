@@ -10,6 +10,11 @@ namespace ActiveDirectoryHelper
     /// by sAMAccountName; a group's member attribute holds distinguished names. Each call binds anew,
     /// as the process's identity or with the credentials given.
     /// </summary>
+    /// <remarks>
+    /// Searchers and entries are left to the collector: under Mono, closing an LDAP connection races
+    /// with its reader thread and can end the process. App.config's legacyUnhandledExceptionPolicy
+    /// keeps a close that fails on the finalizer thread from doing so.
+    /// </remarks>
     public class ActiveDirectoryHlp
     {
         private readonly string _user;
@@ -31,15 +36,9 @@ namespace ActiveDirectoryHelper
             List<ADUserDetail> users = new List<ADUserDetail>();
             try
             {
-                using (DirectoryEntry group = this.Find("group", "sAMAccountName", groupName))
+                foreach (object member in this.Find("group", "sAMAccountName", groupName).GetDirectoryEntry().Properties["member"])
                 {
-                    foreach (object member in group.Properties["member"])
-                    {
-                        using (DirectoryEntry user = this.Find("user", "distinguishedName", member.ToString()))
-                        {
-                            users.Add(new ADUserDetail() { LoginName = user.Properties["sAMAccountName"].Value.ToString() });
-                        }
-                    }
+                    users.Add(new ADUserDetail() { LoginName = this.Find("user", "distinguishedName", member.ToString()).Properties["sAMAccountName"][0].ToString() });
                 }
             }
             catch (Exception exception)
@@ -63,11 +62,9 @@ namespace ActiveDirectoryHelper
         {
             try
             {
-                using (DirectoryEntry group = this.Find("group", "sAMAccountName", groupName))
-                {
-                    change(group.Properties["member"], this.GetDistinguishedName(userLogin));
-                    group.CommitChanges();
-                }
+                DirectoryEntry group = this.Find("group", "sAMAccountName", groupName).GetDirectoryEntry();
+                change(group.Properties["member"], this.Find("user", "sAMAccountName", userLogin).Properties["distinguishedName"][0].ToString());
+                group.CommitChanges();
             }
             catch (Exception exception)
             {
@@ -83,31 +80,16 @@ namespace ActiveDirectoryHelper
             return new Exception(string.Format("{0} {1}: {2}", action, target, exception.Message), exception);
         }
 
-        private string GetDistinguishedName(string userLogin)
+        private SearchResult Find(string objectClass, string attribute, string value)
         {
-            using (DirectoryEntry user = this.Find("user", "sAMAccountName", userLogin))
+            string path = ConfigurationManager.AppSettings["LDAPPath"];
+            DirectoryEntry root = this._user == null ? new DirectoryEntry(path) : new DirectoryEntry(path, this._user, this._password);
+            SearchResult result = new DirectorySearcher(root, string.Format("(&(objectClass={0})({1}={2}))", objectClass, attribute, value)).FindOne();
+            if (result == null)
             {
-                return user.Properties["distinguishedName"].Value.ToString();
+                throw new ArgumentException(string.Format("{0} not found: {1}", objectClass, value));
             }
-        }
-
-        private DirectoryEntry Find(string objectClass, string attribute, string value)
-        {
-            using (DirectoryEntry root = this.Bind(ConfigurationManager.AppSettings["LDAPPath"]))
-            using (DirectorySearcher searcher = new DirectorySearcher(root, string.Format("(&(objectClass={0})({1}={2}))", objectClass, attribute, value)))
-            {
-                SearchResult result = searcher.FindOne();
-                if (result == null)
-                {
-                    throw new ArgumentException(string.Format("{0} not found: {1}", objectClass, value));
-                }
-                return this.Bind(result.Path);
-            }
-        }
-
-        private DirectoryEntry Bind(string path)
-        {
-            return this._user == null ? new DirectoryEntry(path) : new DirectoryEntry(path, this._user, this._password);
+            return result;
         }
     }
 }

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Xunit;
 
 namespace RespMatrice.Tests
@@ -11,7 +12,7 @@ namespace RespMatrice.Tests
     /// <summary>
     /// Runs against the directory stand-in of stubs/ldap, started by its start.sh.
     /// </summary>
-    public class ApplyTests
+    public class ApplyTests : IDisposable
     {
         private const string Admin = "cn=admin,dc=respmatrice,dc=local";
 
@@ -40,6 +41,15 @@ namespace RespMatrice.Tests
         private static string Log(MatriceExec exec)
         {
             return File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, exec.logFileName + ".txt"));
+        }
+
+        /// <summary>
+        /// The stand-in closes connections idle for a second. Waiting for that ends the LDAP client's
+        /// reader threads, which under Mono crash the test host when its domain unloads under them.
+        /// </summary>
+        public void Dispose()
+        {
+            Thread.Sleep(2000);
         }
 
         [Fact]
