@@ -61,6 +61,20 @@ namespace RespMatrice.Tests
         }
 
         [Fact]
+        public void ClosingTheMainWindowClosesTheHiddenSignIn()
+        {
+            Login login = new Login();
+            login.Show();
+            Field<TextBox>(login, "user").Text = "cn=admin";
+            Field<TextBox>(login, "password").Text = "secret";
+            Field<Button>(login, "okbtn").PerformClick();
+            Assert.Single(OpenMatrices()).Close();
+            Assert.Empty(Application.OpenForms);
+            // Takes the quit message that Application.Exit posted, which would end the next dialog.
+            Application.DoEvents();
+        }
+
+        [Fact]
         public void ApproposButtonOpensTheAboutDialog()
         {
             using (Matrice matrice = new Matrice("user", "password"))
