@@ -110,7 +110,7 @@ namespace RespMatrice
         {
             string str = "";
             DataTable dataTable = new DataTable();
-            string str1 = Extension;
+            string str1 = Extension?.ToLowerInvariant();
             if (str1 != null)
             {
                 if (str1 == ".xls")
@@ -128,17 +128,19 @@ namespace RespMatrice
             try
             {
                 str = string.Format(str, FilePath, isHDR);
-                OleDbConnection oleDbConnection = new OleDbConnection(str);
-                OleDbCommand oleDbCommand = new OleDbCommand();
-                OleDbDataAdapter oleDbDataAdapter = new OleDbDataAdapter();
-                oleDbCommand.Connection = oleDbConnection;
-                oleDbConnection.Open();
-                // Excel sheets are addressed with a trailing "$" in brackets, e.g. "Matrice"
-                // becomes [Matrice$].
-                oleDbCommand.CommandText = string.Format("SELECT * From [{0}$]", SheetName);
-                oleDbDataAdapter.SelectCommand = oleDbCommand;
-                oleDbDataAdapter.Fill(dataTable);
-                oleDbConnection.Close();
+                using (OleDbConnection oleDbConnection = new OleDbConnection(str))
+                using (OleDbCommand oleDbCommand = new OleDbCommand())
+                {
+                    OleDbDataAdapter oleDbDataAdapter = new OleDbDataAdapter();
+                    oleDbCommand.Connection = oleDbConnection;
+                    oleDbConnection.Open();
+                    // Excel sheets are addressed with a trailing "$" in brackets, e.g. "Matrice"
+                    // becomes [Matrice$].
+                    oleDbCommand.CommandText = string.Format("SELECT * From [{0}$]", SheetName);
+                    oleDbDataAdapter.SelectCommand = oleDbCommand;
+                    oleDbDataAdapter.Fill(dataTable);
+                    oleDbConnection.Close();
+                }
             }
             catch (Exception exception)
             {
@@ -159,6 +161,8 @@ namespace RespMatrice
             }
             else
             {
+                this.Executer.Enabled = false;
+                this.matriceData.ReadOnly = true;
                 Stopwatch stopwatch = new Stopwatch();
                 stopwatch.Start();
                 // Runs off the UI thread so the window keeps repainting; progress comes back only
@@ -171,6 +175,8 @@ namespace RespMatrice
                 // Integer division by 60000 rounds down: 119999 ms shows 1 minute, and any run
                 // under a minute shows 0.
                 MessageBox.Show(string.Concat("Exécution terminé avec succès time: ", (stopwatch.ElapsedMilliseconds / 60000L).ToString(), " minutes"), "Execution des permissions", MessageBoxButtons.OK);
+                this.matriceData.ReadOnly = false;
+                this.Executer.Enabled = true;
             }
         }
 

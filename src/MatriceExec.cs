@@ -169,7 +169,7 @@ namespace RespMatrice
 			}
 			catch (Exception exception)
 			{
-				LogWriter.LogWrite(this.logFileName, string.Format("clearGroup Error:{0} ", exception.InnerException));
+				LogWriter.LogWrite(this.logFileName, string.Format("clearGroup Error:{0} ", exception.InnerException ?? exception));
 			}
 		}
 

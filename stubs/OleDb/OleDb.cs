@@ -8,7 +8,7 @@ using System.Text.RegularExpressions;
 
 namespace System.Data.OleDb
 {
-    public class OleDbConnection
+    public class OleDbConnection : IDisposable
     {
         private readonly DbConnectionStringBuilder settings;
 
@@ -27,6 +27,11 @@ namespace System.Data.OleDb
         public void Close()
         {
             this.workbook.Dispose();
+        }
+
+        public void Dispose()
+        {
+            this.workbook?.Dispose();
         }
 
         /// <summary>
@@ -64,8 +69,13 @@ namespace System.Data.OleDb
         }
     }
 
-    public class OleDbCommand
+    public class OleDbCommand : IDisposable
     {
+        /// <summary>Holds nothing of its own: the connection holds the workbook.</summary>
+        public void Dispose()
+        {
+        }
+
         public OleDbConnection Connection { get; set; }
 
         public string CommandText { get; set; }
