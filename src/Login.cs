@@ -29,7 +29,7 @@ namespace RespMatrice
         /// Both fields must be non-empty. The credentials are not checked here; they are handed on
         /// and first used when permissions are applied.
         /// </summary>
-        private void button1_Click(object sender, EventArgs e)
+        private void okbtn_Click(object sender, EventArgs e)
         {
             if (string.IsNullOrEmpty(this.user.Text) || string.IsNullOrEmpty(this.password.Text))
             {
@@ -77,7 +77,7 @@ namespace RespMatrice
             this.okbtn.TabIndex = 0;
             this.okbtn.Text = "OK";
             this.okbtn.UseVisualStyleBackColor = true;
-            this.okbtn.Click += new EventHandler(this.button1_Click);
+            this.okbtn.Click += new EventHandler(this.okbtn_Click);
             this.label1.AutoSize = true;
             this.label1.Location = new System.Drawing.Point(64, 35);
             this.label1.Name = "label1";

@@ -43,9 +43,9 @@ namespace RespMatrice
 
         private Button Executer;
 
-        private Button button1;
+        private Button ApproposBTN;
 
-        private Label label2;
+        private Label progressLabel;
 
         private DateTime previousTime = DateTime.Now;
 
@@ -180,7 +180,7 @@ namespace RespMatrice
             }
         }
 
-        private void button1_Click(object sender, EventArgs e)
+        private void ApproposBTN_Click(object sender, EventArgs e)
         {
             Appropos appropo = new Appropos()
             {
@@ -204,7 +204,7 @@ namespace RespMatrice
             this._SynchronizationContext.Post((object o) =>
             {
                 this.matriceData.ClearSelection();
-                this.label2.Text = string.Concat("Encour : ", (string)o);
+                this.progressLabel.Text = string.Concat("Encour : ", (string)o);
             }, value);
             // Only posted updates move the reference time, so a steady stream of calls still gets
             // one update about every 50 ms.
@@ -241,8 +241,8 @@ namespace RespMatrice
             this.label1 = new Label();
             this.matriceData = new DataGridView();
             this.Executer = new Button();
-            this.button1 = new Button();
-            this.label2 = new Label();
+            this.ApproposBTN = new Button();
+            this.progressLabel = new Label();
             ((ISupportInitialize)this.matriceData).BeginInit();
             base.SuspendLayout();
             this.FichierBTN.Location = new System.Drawing.Point(420, 25);
@@ -275,24 +275,24 @@ namespace RespMatrice
             this.Executer.Text = "Appliqué";
             this.Executer.UseVisualStyleBackColor = true;
             this.Executer.Click += new EventHandler(this.Executer_Click);
-            this.button1.Location = new System.Drawing.Point(501, 25);
-            this.button1.Name = "button1";
-            this.button1.Size = new System.Drawing.Size(75, 23);
-            this.button1.TabIndex = 5;
-            this.button1.Text = "Appropos";
-            this.button1.UseVisualStyleBackColor = true;
-            this.button1.Click += new EventHandler(this.button1_Click);
-            this.label2.AutoSize = true;
-            this.label2.Location = new System.Drawing.Point(139, 55);
-            this.label2.Name = "label2";
-            this.label2.Size = new System.Drawing.Size(52, 13);
-            this.label2.TabIndex = 6;
-            this.label2.Text = "En cours:";
+            this.ApproposBTN.Location = new System.Drawing.Point(501, 25);
+            this.ApproposBTN.Name = "ApproposBTN";
+            this.ApproposBTN.Size = new System.Drawing.Size(75, 23);
+            this.ApproposBTN.TabIndex = 5;
+            this.ApproposBTN.Text = "Appropos";
+            this.ApproposBTN.UseVisualStyleBackColor = true;
+            this.ApproposBTN.Click += new EventHandler(this.ApproposBTN_Click);
+            this.progressLabel.AutoSize = true;
+            this.progressLabel.Location = new System.Drawing.Point(139, 55);
+            this.progressLabel.Name = "progressLabel";
+            this.progressLabel.Size = new System.Drawing.Size(52, 13);
+            this.progressLabel.TabIndex = 6;
+            this.progressLabel.Text = "En cours:";
             base.AutoScaleDimensions = new System.Drawing.SizeF(6f, 13f);
             base.AutoScaleMode = AutoScaleMode.Font;
             base.ClientSize = new System.Drawing.Size(600, 366);
-            base.Controls.Add(this.label2);
-            base.Controls.Add(this.button1);
+            base.Controls.Add(this.progressLabel);
+            base.Controls.Add(this.ApproposBTN);
             base.Controls.Add(this.Executer);
             base.Controls.Add(this.matriceData);
             base.Controls.Add(this.label1);

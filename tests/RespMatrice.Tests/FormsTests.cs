@@ -80,7 +80,7 @@ namespace RespMatrice.Tests
             using (Matrice matrice = new Matrice("user", "password"))
             {
                 matrice.Show();
-                Assert.IsType<Appropos>(Assert.Single(Click(Field<Button>(matrice, "button1"))));
+                Assert.IsType<Appropos>(Assert.Single(Click(Field<Button>(matrice, "ApproposBTN"))));
             }
         }
 
