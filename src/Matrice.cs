@@ -6,7 +6,6 @@ using System.Data;
 using System.Data.OleDb;
 using System.Diagnostics;
 using System.IO;
-using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
@@ -76,8 +75,6 @@ namespace RespMatrice
                 openFileDialog.RestoreDirectory = true;
                 openFileDialog.ReadOnlyChecked = true;
                 openFileDialog.ShowReadOnly = true;
-                openFileDialog.ReadOnlyChecked = true;
-                openFileDialog.ShowReadOnly = true;
                 if (openFileDialog.ShowDialog() == DialogResult.OK)
                 {
                     string fileName = openFileDialog.FileName;
@@ -108,27 +105,27 @@ namespace RespMatrice
         /// </summary>
         private static DataTable LoadExcelInitial(string FilePath, string Extension, string isHDR, string SheetName)
         {
-            string str = "";
+            string connectionString = "";
             DataTable dataTable = new DataTable();
-            string str1 = Extension?.ToLowerInvariant();
-            if (str1 != null)
+            string lowerCaseExtension = Extension?.ToLowerInvariant();
+            if (lowerCaseExtension != null)
             {
-                if (str1 == ".xls")
+                if (lowerCaseExtension == ".xls")
                 {
-                    str = ConfigurationManager.ConnectionStrings["Excel03ConString"].ConnectionString;
+                    connectionString = ConfigurationManager.ConnectionStrings["Excel03ConString"].ConnectionString;
                 }
                 else
                 {
-                    if (str1 == ".xlsx")
+                    if (lowerCaseExtension == ".xlsx")
                     {
-                        str = ConfigurationManager.ConnectionStrings["Excel07ConString"].ConnectionString;
+                        connectionString = ConfigurationManager.ConnectionStrings["Excel07ConString"].ConnectionString;
                     }
                 }
             }
             try
             {
-                str = string.Format(str, FilePath, isHDR);
-                using (OleDbConnection oleDbConnection = new OleDbConnection(str))
+                connectionString = string.Format(connectionString, FilePath, isHDR);
+                using (OleDbConnection oleDbConnection = new OleDbConnection(connectionString))
                 using (OleDbCommand oleDbCommand = new OleDbCommand())
                 {
                     OleDbDataAdapter oleDbDataAdapter = new OleDbDataAdapter();
@@ -144,8 +141,7 @@ namespace RespMatrice
             }
             catch (Exception exception)
             {
-                dataTable = null;
-                LogWriter.LogWrite(string.Format("{0}{1}    \n{2}", exception, SheetName, str));
+                LogWriter.LogWrite(string.Format("{0}{1}    \n{2}", exception, SheetName, connectionString));
                 return null;
             }
             return dataTable;
@@ -182,11 +178,11 @@ namespace RespMatrice
 
         private void ApproposBTN_Click(object sender, EventArgs e)
         {
-            Appropos appropo = new Appropos()
+            Appropos appropos = new Appropos()
             {
                 StartPosition = FormStartPosition.CenterParent
             };
-            appropo.ShowDialog();
+            appropos.ShowDialog();
         }
 
         /// <summary>
@@ -197,7 +193,7 @@ namespace RespMatrice
         public void UpdateUI(string value)
         {
             DateTime now = DateTime.Now;
-            if ((DateTime.Now - this.previousTime).TotalMilliseconds <= 50)
+            if ((now - this.previousTime).TotalMilliseconds <= 50)
             {
                 return;
             }
