@@ -2,7 +2,6 @@ using ActiveDirectoryHelper;
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Runtime.CompilerServices;
 
 namespace RespMatrice
 {
@@ -34,7 +33,7 @@ namespace RespMatrice
 			set;
 		}
 
-		public Matrice CurrentForms
+		public Matrice CurrentForm
 		{
 			get;
 			set;
@@ -56,7 +55,7 @@ namespace RespMatrice
 		{
 			this.logFileName = string.Concat("ApplyPermission_", Guid.NewGuid());
 			this.adHelper = new ActiveDirectoryHlp();
-			this.CurrentForms = frm;
+			this.CurrentForm = frm;
 			if (matrice != null)
 			{
 				this.MatricePermission = matrice;
@@ -93,7 +92,7 @@ namespace RespMatrice
 		{
 			this.logFileName = string.Concat("ApplyPermission_", Guid.NewGuid());
 			this.adHelper = new ActiveDirectoryHlp(user, password);
-			this.CurrentForms = frm;
+			this.CurrentForm = frm;
 			if (matrice != null)
 			{
 				this.MatricePermission = matrice;
@@ -162,9 +161,9 @@ namespace RespMatrice
 		{
 			try
 			{
-				foreach (ADUserDetail aDUserDetail in this.adHelper.GetUserFromGroup(group.Replace("#", ".")))
+				foreach (ADUserDetail member in this.adHelper.GetUserFromGroup(group.Replace("#", ".")))
 				{
-					this.adHelper.RemoveUserToGroup(aDUserDetail.LoginName, group.Replace("#", "."));
+					this.adHelper.RemoveUserToGroup(member.LoginName, group.Replace("#", "."));
 				}
 			}
 			catch (Exception exception)
@@ -179,7 +178,7 @@ namespace RespMatrice
 		private void setPermission(string group, string user, string permission)
 		{
 			group = group.Replace("#", ".");
-			this.CurrentForms.UpdateUI(string.Format("{0}:{1}", group, user));
+			this.CurrentForm.UpdateUI(string.Format("{0}:{1}", group, user));
 			if (permission == "L")
 			{
 				try
@@ -199,9 +198,9 @@ namespace RespMatrice
 					this.adHelper.AddUserToGroup(user, string.Format("G_{0}_E", group));
 					LogWriter.LogWrite(this.logFileName, string.Format("Set permission for user:{0} in group: G_{1}_E to :{2}", user, group, permission));
 				}
-				catch (Exception exception1)
+				catch (Exception exception)
 				{
-					LogWriter.LogWrite(this.logFileName, string.Format("Set permission Error:{0} ", exception1.Message));
+					LogWriter.LogWrite(this.logFileName, string.Format("Set permission Error:{0} ", exception.Message));
 				}
 			}
 		}
